@@ -1,0 +1,7 @@
+namespace BuildDictionary
+{
+    public partial class App : System.Windows.Application
+    {
+
+    }
+}
