@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Ixnovel.Base;
+using Environment = System.Environment;
 
 namespace Ixnovel.Dictionary
 {
@@ -179,7 +180,7 @@ namespace Ixnovel.Dictionary
 		public Stream AllErrorListing()
 		{
 			Stream result;
-			using (Stream output = new MemoryStream())
+			Stream output = new MemoryStream();
 			{
 				var errors = new DirectoryCollection(_config.WorkDirectory, "error");
 				foreach (var file in errors)
@@ -189,6 +190,7 @@ namespace Ixnovel.Dictionary
 					// Each error file is deleted once copied, so a second call does not repeat it.
 					File.Delete(file.FullName);
 				}
+				output.Position = 0;
 				result = output;
 			}
 			return result;

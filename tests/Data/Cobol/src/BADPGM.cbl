@@ -1,0 +1,8 @@
+       IDENTIFICATION DIVISION.
+       PROGRAM-ID. BADPGM.
+       DATA DIVISION.
+       WORKING-STORAGE SECTION.
+       01  WS-A                 PIC X.
+       PROCEDURE DIVISION.
+           MOVE WS-UNDEFINED TO WS-A
+           GOBACK.
