@@ -119,7 +119,7 @@ namespace QuabeVex.COBOL.Runtime.Win32
                 if (modulePtr == IntPtr.Zero)
                 {
                     return UnsafeNativeMethods.LoadLibrary(
-                    Path.Combine(NativeDll.GetProductBaseBin(), nativeLibrary));
+                    Path.Combine(NativeDll.GetProductBaseBin() ?? "", nativeLibrary));
                 }
                 return modulePtr;
             }
