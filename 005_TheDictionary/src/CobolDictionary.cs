@@ -19,7 +19,7 @@ namespace TheDictionary
         "obolDictionary\\CobolDictionary\\.\\bin\\Debug\\Ixnovel.CobolDictionary.CobolDictionary.idy"),
      SettingsAttribute(0, 4, 0), 
      CharsetAttribute("ASCII")]
-    public class CobolDictionary : IObjectControl
+    public partial class CobolDictionary : IObjectControl
     {
         public virtual ObjectControl _MF_CONTROL
         {

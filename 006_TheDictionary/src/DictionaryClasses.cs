@@ -56,6 +56,7 @@ namespace TheDictionary
             SkeletonName = 0x18,
             EntryPoint = 0x19,
             RepositoryEntry = 0x1A,
+            WorkingStorageRecord = 0x100,
             Special = 0xFF
         }
 
@@ -328,6 +329,7 @@ namespace TheDictionary
             Execution = 0x00000020, //aka "Performed"
             ExecutionThrough = 0x00000030, //aka "Perform Though"
             Called = 0x00000040,
+            CopyMemberExpansion = 0x00000080,
             Undefined = 0x00000050
         }
         #endregion

@@ -2,8 +2,7 @@ namespace IdentifyUnreferencedDbFields
 {
     using System;
 
-    using Ixnovel.CobolDictionary;
-    using Ixnovel.CobolDictionaryCollection;
+    using TheDictionary;
     using Ixnovel.Dictionary;
 
     /// <summary>

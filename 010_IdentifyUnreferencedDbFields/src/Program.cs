@@ -60,25 +60,25 @@ namespace IdentifyUnreferencedDbFields
                 {
                     switch (programUsingThisField.Usage)
                     {
-                        case ProgramsUsingThisField.UsageTypes.Defined:
+                        case ProgramsUsingThisField.UsageTypes.Definition:
                             fieldUsed.Defined = true;
                             break;
-                        case ProgramsUsingThisField.UsageTypes.Qualified:
+                        case ProgramsUsingThisField.UsageTypes.Qualification:
                             fieldUsed.Qualified = true;
                             break;
-                        case ProgramsUsingThisField.UsageTypes.Referenced:
+                        case ProgramsUsingThisField.UsageTypes.Reference:
                             fieldUsed.Referenced = true;
                             break;
-                        case ProgramsUsingThisField.UsageTypes.Modified:
+                        case ProgramsUsingThisField.UsageTypes.Modification:
                             fieldUsed.Modified = true;
                             break;
-                        case ProgramsUsingThisField.UsageTypes.Tested:
+                        case ProgramsUsingThisField.UsageTypes.Test:
                             fieldUsed.Tested = true;
                             break;
-                        case ProgramsUsingThisField.UsageTypes.Executed:
+                        case ProgramsUsingThisField.UsageTypes.Execution:
                             fieldUsed.Executed = true;
                             break;
-                        case ProgramsUsingThisField.UsageTypes.Performed:
+                        case ProgramsUsingThisField.UsageTypes.ExecutionThrough:
                             // Performed counts as Executed; there is no separate flag.
                             fieldUsed.Executed = true;
                             break;
