@@ -57,6 +57,7 @@ namespace Ixnovel
             AutoScaleMode = AutoScaleMode.Font;
             Text = string.Format(CultureInfo.CurrentCulture, "Browse {0}", sEdit.Source.FileName);
             Size = size;
+            StartPosition = FormStartPosition.Manual;
             Location = point;
             Name = "BrowseForm";
             // Layout is suspended only after Size and Location are set and resumed at the end, so

@@ -81,6 +81,7 @@ namespace Ixnovel
             else
             {
                 cobolFile = new CobolFileBrowse(fileName, syntaxEditCblBrowser, _languageParserCobol, lineNum, hilite);
+                _cobolFiles.Add(fileName, cobolFile);
             }
             if (hiliteIsCopybook)
             {
