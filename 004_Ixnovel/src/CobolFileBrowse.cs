@@ -155,6 +155,7 @@ namespace Ixnovel
             };
             _textSourceCobolBrowser.LoadFile(_fileName);
             _textSourceCobolBrowser.ReadOnly = true;
+            MakeCurrent();
             _textSourceCobolBrowser.MoveToLine(_lineNumber);
             _syntaxEditCobolBrowser.MakeVisible(_textSourceCobolBrowser.Position, true);
             HiliteTheSelectedString();

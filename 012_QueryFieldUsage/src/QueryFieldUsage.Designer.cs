@@ -153,6 +153,7 @@ namespace QueryFieldUsage
             this.checkBoxRef.TabIndex = 7;
             this.checkBoxRef.Text = "Reference";
             this.checkBoxRef.UseVisualStyleBackColor = true;
+            this.checkBoxRef.CheckedChanged += new System.EventHandler(this.CheckBoxUsageCheckedChanged);
             // 
             // checkBoxDefn
             // 
@@ -176,6 +177,7 @@ namespace QueryFieldUsage
             this.checkBoxQual.TabIndex = 6;
             this.checkBoxQual.Text = "Qualification";
             this.checkBoxQual.UseVisualStyleBackColor = true;
+            this.checkBoxQual.CheckedChanged += new System.EventHandler(this.CheckBoxUsageCheckedChanged);
             // 
             // buttonReport
             // 

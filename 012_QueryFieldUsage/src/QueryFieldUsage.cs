@@ -302,7 +302,7 @@ namespace QueryFieldUsage
                         reportXml.WriteAttributeString("class", field.Class.ToString());
                         // Type and length are written only for elementary fields, and
                         // unpacked-length only when it is positive.
-                        if (Field.ClassType.Elementary == field.Class)
+                        if (Field.ClassType.Data == field.Class)
                         {
                             reportXml.WriteAttributeString("type", field.Type.ToString());
                             reportXml.WriteAttributeString("length", field.Length.ToString(CultureInfo.InvariantCulture));
@@ -341,6 +341,8 @@ namespace QueryFieldUsage
                                           }
                                   };
 
+                // Mono opens no document through the shell, so on Unix the desktop's opener is run by name.
+                if (System.Environment.OSVersion.Platform == PlatformID.Unix) process.StartInfo = new ProcessStartInfo("xdg-open", "\"" + fileName + "\"") { UseShellExecute = false };
                 process.Start();
             }            
         }

@@ -62,8 +62,8 @@ namespace QueryProgramUsage {
                radioButtonCalling.Checked = true;
                radioButtonCalledBy.Checked = false;
             } else {
-               radioButtonCalling.Checked = false;
                radioButtonCalledBy.Checked = true;
+               radioButtonCalling.Checked = false;
             }
          }
 
@@ -138,7 +138,7 @@ namespace QueryProgramUsage {
                TreeNode childnode = new TreeNode(programsCallingThisProgram.ToString(),0,0);
                // The child opens the calling program's source at the call line, with " CALL " as
                // the highlight text.
-               ProgramEdit p = new ProgramEdit(programsCallingThisProgram.CallingProgram, programsCallingThisProgram.Line, " CALL ", programsCallingThisProgram.CallingProgram, programsCallingThisProgram.CalledProgram);
+               ProgramEdit p = new ProgramEdit(programsCallingThisProgram.CallingProgram, programsCallingThisProgram.Line - 1, " CALL ", programsCallingThisProgram.CallingProgram, programsCallingThisProgram.CalledProgram);
                childnode.Tag = p;
                tnode.Nodes.Add(childnode);
             }
@@ -223,6 +223,8 @@ namespace QueryProgramUsage {
             writer.Close();
             // Opens the saved report with the application the shell associates with .xml files.
             Process process = new Process { StartInfo = { FileName = filename, Verb = "Open" } };
+            // Mono opens no document through the shell, so on Unix the desktop's opener is run by name.
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix) process.StartInfo = new ProcessStartInfo("xdg-open", "\"" + filename + "\"") { UseShellExecute = false };
             process.Start();
          }
       }
