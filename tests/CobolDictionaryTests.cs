@@ -15,29 +15,42 @@ namespace CobolTools.Tests
     // A dictionary built once from MAINPGM, SUBA and SUBB of Data/Cobol with the stand-ins of stubs/quabevex.
     public class SampleDictionary : IDisposable
     {
+        public static readonly string Root = Directory.GetParent(Here()).Parent.FullName;
         public readonly Configuration Config;
 
         private static string Here([CallerFilePath] string file = "") => file;
 
-        public SampleDictionary()
+        // The settings of the sample sources with a new work folder, published as the programs publish them.
+        public static Configuration SampleConfiguration(string workPrefix)
         {
-            string root = Directory.GetParent(Here()).Parent.FullName;
-            string samples = System.IO.Path.Combine(root, "tests", "Data", "Cobol");
-            System.Environment.SetEnvironmentVariable("COBDIR", System.IO.Path.Combine(root, "stubs", "quabevex"));
+            string samples = System.IO.Path.Combine(Root, "tests", "Data", "Cobol");
+            System.Environment.SetEnvironmentVariable("COBDIR", System.IO.Path.Combine(Root, "stubs", "quabevex"));
             Cobol.SetQuabeVexEnvironment();
-            Config = new Configuration
+            var config = new Configuration
             {
                 Source = System.IO.Path.Combine(samples, "src"),
                 Copybooks = new Ixnovel.Base.Path(System.IO.Path.Combine(samples, "cpy")),
-                WorkDirectory = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ixquery-" + Guid.NewGuid().ToString("N"))).FullName,
-                BuildProgram = System.IO.Path.Combine(root, "stubs", "quabevex", "bin", "dictbuild")
+                WorkDirectory = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), workPrefix + Guid.NewGuid().ToString("N"))).FullName,
+                BuildProgram = System.IO.Path.Combine(Root, "stubs", "quabevex", "bin", "dictbuild")
             };
-            Config.SetEnvironmentVariables();
+            config.SetEnvironmentVariables();
+            return config;
+        }
+
+        // Compiles one source into the work folder and adds its program to the dictionary.
+        public static void CompileAndAdd(Runtime runtime, Configuration config, string source)
+        {
+            Cobol.CompileProgram(new FileInfo(source), string.Empty, config.WorkDirectory, string.Empty, string.Empty, wait: true, markMain: false, sectionStatements: false);
+            runtime.AddEntityToDictionary(new FileInfo(System.IO.Path.Combine(config.WorkDirectory, System.IO.Path.GetFileNameWithoutExtension(source) + ".idy")));
+        }
+
+        public SampleDictionary()
+        {
+            Config = SampleConfiguration("ixquery-");
             var runtime = new Runtime(Config);
             foreach (string program in new[] { "MAINPGM", "SUBA", "SUBB" })
             {
-                Cobol.CompileProgram(new FileInfo(System.IO.Path.Combine(Config.Source, program + ".cbl")), string.Empty, Config.WorkDirectory, string.Empty, string.Empty, wait: true, markMain: false, sectionStatements: false);
-                runtime.AddEntityToDictionary(new FileInfo(System.IO.Path.Combine(Config.WorkDirectory, program + ".idy")));
+                CompileAndAdd(runtime, Config, System.IO.Path.Combine(Config.Source, program + ".cbl"));
             }
         }
 

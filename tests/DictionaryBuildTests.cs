@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using Ixnovel.Base;
 using Ixnovel.Dictionary;
@@ -13,25 +12,13 @@ namespace CobolTools.Tests
     // Builds dictionaries from the sample sources in Data/Cobol with the stand-ins of stubs/quabevex.
     public class DictionaryBuildTests : IDisposable
     {
-        private static readonly string Root = Directory.GetParent(Here()).Parent.FullName;
-        private static readonly string Samples = System.IO.Path.Combine(Root, "tests", "Data", "Cobol");
-        private readonly string _work = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ixdict-" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly string _work;
         private readonly Configuration _config;
-
-        private static string Here([CallerFilePath] string file = "") => file;
 
         public DictionaryBuildTests()
         {
-            System.Environment.SetEnvironmentVariable("COBDIR", System.IO.Path.Combine(Root, "stubs", "quabevex"));
-            Cobol.SetQuabeVexEnvironment();
-            _config = new Configuration
-            {
-                Source = System.IO.Path.Combine(Samples, "src"),
-                Copybooks = new Ixnovel.Base.Path(System.IO.Path.Combine(Samples, "cpy")),
-                WorkDirectory = _work,
-                BuildProgram = System.IO.Path.Combine(Root, "stubs", "quabevex", "bin", "dictbuild")
-            };
-            _config.SetEnvironmentVariables();
+            _config = SampleDictionary.SampleConfiguration("ixdict-");
+            _work = _config.WorkDirectory;
         }
 
         public void Dispose() => Directory.Delete(_work, true);
@@ -46,12 +33,6 @@ namespace CobolTools.Tests
                 Assert.True(watch.Elapsed < TimeSpan.FromMinutes(2), "timed out");
                 Thread.Sleep(100);
             }
-        }
-
-        private void CompileAndAdd(Runtime runtime, string source)
-        {
-            Cobol.CompileProgram(new FileInfo(source), string.Empty, _work, string.Empty, string.Empty, wait: true, markMain: false, sectionStatements: false);
-            runtime.AddEntityToDictionary(new FileInfo(System.IO.Path.Combine(_work, System.IO.Path.GetFileNameWithoutExtension(source) + ".idy")));
         }
 
         // Field id of name, with the usages of that id as "program line location word".
@@ -96,8 +77,8 @@ namespace CobolTools.Tests
             var runtime = new Runtime(_config);
             var mainSource = System.IO.Path.Combine(_work, "MAINPGM.cbl");
             File.Copy(System.IO.Path.Combine(_config.Source, "MAINPGM.cbl"), mainSource);
-            CompileAndAdd(runtime, mainSource);
-            CompileAndAdd(runtime, System.IO.Path.Combine(_config.Source, "SUBA.cbl"));
+            SampleDictionary.CompileAndAdd(runtime, _config, mainSource);
+            SampleDictionary.CompileAndAdd(runtime, _config, System.IO.Path.Combine(_config.Source, "SUBA.cbl"));
 
             var fields = Records("CSFIELDM.DAT").Select(r => string.Join(" ", r.Split('\t').Skip(1))).ToArray();
             Assert.Contains("M-CUSTOMER 3 20 51 51", fields);
@@ -116,7 +97,7 @@ namespace CobolTools.Tests
 
             // Without the field never used and the call of SUBB, a second build drops their records.
             File.WriteAllLines(mainSource, File.ReadAllLines(mainSource).Select(l => l.Contains("WS-NEVER-USED") || l.Contains("'SUBB'") ? "" : l));
-            CompileAndAdd(runtime, mainSource);
+            SampleDictionary.CompileAndAdd(runtime, _config, mainSource);
 
             Assert.Equal(new[] { "MAINPGM", "SUBA" }, Records("CSPROGM.DAT").OrderBy(p => p));
             Assert.Equal(new[] { "MAINPGM\tSUBA\t13\t2", "SUBA\tSUBB\t12\t1" }, Records("CSPTP.DAT").OrderBy(p => p));

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -29,18 +28,15 @@ namespace CobolTools.Tests
     // QueryProgramUsage (013) and QueryFieldUsage (012) driven as a user does, on the settings they restore.
     public class QueryProgramsTests : IClassFixture<QueryDictionary>, IDisposable
     {
-        private static readonly string Root = Directory.GetParent(Here()).Parent.FullName;
         private static readonly string SettingsFile = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Ixnovel", "Dictionary.xml");
         private readonly byte[] _kept = File.Exists(SettingsFile) ? File.ReadAllBytes(SettingsFile) : null;
         private readonly string _dir = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ixqueryui-" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly string _sources;
         private readonly List<Form> _forms = new List<Form>();
 
-        private static string Here([CallerFilePath] string file = "") => file;
-
         // The opener stand-in goes first on the PATH, as the README's commands put it.
         static QueryProgramsTests() =>
-            System.Environment.SetEnvironmentVariable("PATH", System.IO.Path.Combine(Root, "stubs", "opener") + System.IO.Path.PathSeparator + System.Environment.GetEnvironmentVariable("PATH"));
+            System.Environment.SetEnvironmentVariable("PATH", System.IO.Path.Combine(SampleDictionary.Root, "stubs", "opener") + System.IO.Path.PathSeparator + System.Environment.GetEnvironmentVariable("PATH"));
 
         public QueryProgramsTests(QueryDictionary dictionary)
         {
