@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Ixnovel.Base;
 using Ixnovel.Dictionary;
 using Xunit;
@@ -104,6 +105,20 @@ namespace CobolTools.Tests
             Assert.DoesNotContain(Records("CSFIELDM.DAT"), r => r.Contains("WS-NEVER-USED"));
             Assert.Contains(idOfName, Records("CSFIELDM.DAT"));
             Assert.Equal(new[] { "SUBA 3 CUSTREC defined", "SUBA 10 CUSTREC modified", "MAINPGM 3 CUSTREC defined", "MAINPGM 16 CUSTREC referenced" }, Usages("M-CUST-NAME"));
+        }
+
+        // A builder that writes more to standard error than its pipe holds still runs to its end.
+        [Fact]
+        public void ABuilderWritingMuchToStandardErrorIsWaitedFor()
+        {
+            _config.BuildProgram = System.IO.Path.Combine(_work, "noisy");
+            File.WriteAllText(_config.BuildProgram, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' w >&2\n: > \"$1.marker\"\n");
+            Process.Start("chmod", "+x " + _config.BuildProgram).WaitForExit();
+
+            var add = Task.Run(() => new Runtime(_config).AddEntityToDictionary(new FileInfo(System.IO.Path.Combine(_work, "NOISY.idy"))));
+
+            Assert.True(add.Wait(TimeSpan.FromSeconds(30)), "the builder was not waited for");
+            Assert.True(File.Exists(System.IO.Path.Combine(_work, "NOISY.marker")));
         }
 
         [Fact]

@@ -195,7 +195,9 @@ namespace CobolTools.Tests
         public void InstalledReadsTheProductsRegisteredUnderTheCompanyKey()
         {
             var name = "IxTest" + Guid.NewGuid().ToString("N");
-            var company = Cobol.X64BitOS ? @"SOFTWARE\Ixnovel Pty Ltd\" : @"SOFTWARE\Wow6432Node\Ixnovel Pty Ltd\";
+            // Where LicenseProduct registers a product; the second one has no licence count.
+            var company = Cobol.X64BitOS ? @"SOFTWARE\Wow6432Node\Ixnovel Pty Ltd\" : @"SOFTWARE\Ixnovel Pty Ltd\";
+            using (Registry.LocalMachine.CreateSubKey(company + name + "Uncounted"))
             using (var key = Registry.LocalMachine.CreateSubKey(company + name))
             {
                 key.SetValue("InstallDir", "/opt/ixnovel");
@@ -211,10 +213,12 @@ namespace CobolTools.Tests
                 Assert.Equal(new object[] { "/opt/ixnovel", "3.0", "user@example.com", "999", 4 },
                     new object[] { product.InstallationDirectory, product.Version, product.RegisteredEmail, product.LicenseCode, product.LicenseCount });
                 Assert.False(product.IsLicensed);
+                Assert.Equal(0, Products.Installed.Single(p => string.Equals(p.Name, name + "Uncounted", StringComparison.OrdinalIgnoreCase)).LicenseCount);
             }
             finally
             {
                 Registry.LocalMachine.DeleteSubKeyTree(company + name);
+                Registry.LocalMachine.DeleteSubKeyTree(company + name + "Uncounted");
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -127,7 +128,11 @@ namespace CobolTools.Tests
 
             Query(form, "m*");
             tree.Nodes[0].Expand();
-            Assert.Equal("MAINPGM [SUBA is called by MAINPGM on line 13 with 2 parameters. [SUBB is called by SUBA on line 12 with 1 parameters.] | SUBB is called by MAINPGM on line 14 with 1 parameters.]", Shape(tree.Nodes));
+            var expanded = "MAINPGM [SUBA is called by MAINPGM on line 13 with 2 parameters. [SUBB is called by SUBA on line 12 with 1 parameters.] | SUBB is called by MAINPGM on line 14 with 1 parameters.]";
+            Assert.Equal(expanded, Shape(tree.Nodes));
+            tree.Nodes[0].Collapse();
+            tree.Nodes[0].Expand();
+            Assert.Equal(expanded, Shape(tree.Nodes));
         }
 
         [Fact]
@@ -231,7 +236,14 @@ namespace CobolTools.Tests
             Assert.Equal("WS-STATUS", Get<TextBox>(next, "textBoxFieldMask").Text);
             Assert.True(Get<CheckBox>(next, "checkBoxRef").Checked);
             Assert.Equal("WS-STATUS", ((Field)tree.Nodes.Cast<TreeNode>().Single().Tag).Name);
+            Assert.Equal("WS-STATUS, Class: Data, Type: Alphanumeric, Length: 2 bytes.", tree.Nodes[0].Text);
             Assert.Equal(new[] { ProgramsUsingThisField.UsageTypes.Definition, ProgramsUsingThisField.UsageTypes.Test, ProgramsUsingThisField.UsageTypes.Qualification }, Usages(tree.Nodes[0]));
+            next.Close();
+
+            // An empty results file, as an interrupted save leaves it, is not read.
+            var store = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null, typeof(QueryFieldUsage.QueryFieldUsage).Assembly.Evidence, typeof(System.Security.Policy.Url));
+            using (store.CreateFile("FieldUsage.dat")) { }
+            Assert.Empty(Get<TreeView>(Start<QueryFieldUsage.QueryFieldUsage>(), "treeViewFields").Nodes);
         }
 
         // A source opened for the first time is scrolled to the line even when the highlight isn't on it.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.IO.Ports;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -70,6 +71,19 @@ namespace CobolTools.Tests
                 pipe.Flush();
                 Assert.Equal(5, pipe.Read(buffer, 0, 5));
                 Assert.Equal("ping\n", Encoding.ASCII.GetString(buffer, 0, 5));
+            }
+            // Under a multi-byte code page, as where no codepage is configured, each byte of a character is read.
+            var current = typeof(CodePage).GetField("current", BindingFlags.NonPublic | BindingFlags.Static);
+            var configured = current.GetValue(null);
+            current.SetValue(null, Encoding.UTF8);
+            try
+            {
+                using (var pipe = new PipeStream("<echo café", FileMode.Open, FileAccess.Read, FileShare.None))
+                    Assert.Equal("café\n", Encoding.UTF8.GetString(buffer, 0, pipe.Read(buffer, 0, buffer.Length)));
+            }
+            finally
+            {
+                current.SetValue(null, configured);
             }
         }
 

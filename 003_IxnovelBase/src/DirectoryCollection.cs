@@ -159,7 +159,7 @@ namespace Ixnovel.Base
 
                     if (ss != "*01") continue;
 
-                    lines[i] = s.Replace('*', ' ');
+                    lines[i] = s.Remove(6, 1).Insert(6, " ");
 
                     break;
                 }

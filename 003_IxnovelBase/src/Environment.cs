@@ -31,8 +31,8 @@ namespace Ixnovel.Base
             foreach (KeyValuePair<string, Path> kvp in Settings)
             {
                 System.Environment.SetEnvironmentVariable(kvp.Key, kvp.Value.Value, EnvironmentVariableTarget.Process);
-                if (Application.UserAppDataRegistry != null)
-                    Application.UserAppDataRegistry.SetValue(kvp.Key, kvp.Value.Value);
+                using (var registry = Application.UserAppDataRegistry)
+                    registry?.SetValue(kvp.Key, kvp.Value.Value);
             }
         }
     }

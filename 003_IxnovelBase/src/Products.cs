@@ -12,8 +12,8 @@ namespace Ixnovel.Base
         private static List<Product> GetInstalledProducts()
         {
             var searchKey = Cobol.X64BitOS
-                                ? @"SOFTWARE\Ixnovel Pty Ltd\"
-                                : @"SOFTWARE\Wow6432Node\Ixnovel Pty Ltd\";
+                                ? @"SOFTWARE\Wow6432Node\Ixnovel Pty Ltd\"
+                                : @"SOFTWARE\Ixnovel Pty Ltd\";
 
             var productsList = new List<Product>();
 
@@ -30,8 +30,8 @@ namespace Ixnovel.Base
                         .Select(c => new {c.Name, c.nKey, c.Installed, Version = (string)c.nKey.GetValue("Version") ?? string.Empty })
                         .Select(c => new {c.Name, c.nKey, c.Installed, c.Version, Email = (string)c.nKey.GetValue("RegisteredEmail") ?? string.Empty })
                         .Select(c => new { c.Name, c.nKey, c.Installed, c.Version, c.Email, License = (string)c.nKey.GetValue("LicenseCode") ?? string.Empty })
-                        .Select(c => new { c.Name, c.nKey, c.Installed, c.Version, c.Email, c.License, Count = (int)c.nKey.GetValue("LicenseCount") })
-                        .Select(c => new Product(c.Name, c.Installed, c.Version, c.License, c.Email, c.Count)));
+                        .Select(c => new { c.Name, c.nKey, c.Installed, c.Version, c.Email, c.License, Count = (int?)c.nKey.GetValue("LicenseCount") ?? 0 })
+                        .Select(c => { using (c.nKey) return new Product(c.Name, c.Installed, c.Version, c.License, c.Email, c.Count); }));
                 }
             }
 

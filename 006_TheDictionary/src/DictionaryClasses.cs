@@ -15,13 +15,9 @@ namespace TheDictionary
         private String _name;
 
         /// <summary>
-        /// Class and type are not serialized. Deserialization runs no constructor or field
-        /// initializer, so a restored Field reads Class as 0 (Undefined) and Type as 0
-        /// (NumericDisplay), not Undefined (-1).
+        /// Class and type are serialized with the field, so a restored Field keeps them.
         /// </summary>
-        [NonSerialized()]
         private ClassType _class = ClassType.Undefined;
-        [NonSerialized()]
         private Subtype _type = Subtype.Undefined;
 
         private Int32 _length;

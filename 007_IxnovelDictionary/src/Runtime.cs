@@ -91,8 +91,9 @@ namespace Ixnovel.Dictionary
 			{
 				p.Start();
 
-				// Reads standard output to the end before waiting, so a full output pipe cannot
-				// block the builder.
+				// Reads standard error in the background and standard output to the end before
+				// waiting, so neither full pipe can block the builder.
+				p.BeginErrorReadLine();
 				p.StandardOutput.ReadToEnd();
 
 				p.WaitForExit();
@@ -100,8 +101,10 @@ namespace Ixnovel.Dictionary
 			catch (Exception e)
 			{
 				Debug.WriteLine(e.Message);
+				throw;
 			}
 			var result = p.ExitCode;
+			p.Dispose();
 		}
 
 		public void AddDirectoryToDictionary(string cobolDirectory, string extension)

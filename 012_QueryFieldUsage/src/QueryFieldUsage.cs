@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using System.Xml;
@@ -206,6 +207,10 @@ namespace QueryFieldUsage
             catch (FileNotFoundException)
             {
             }
+            // An empty, cut or outdated results file is not read, and the tree starts empty.
+            catch (SerializationException)
+            {
+            }
             finally
             {
                 if (null != sr)
@@ -343,7 +348,7 @@ namespace QueryFieldUsage
 
                 // Mono opens no document through the shell, so on Unix the desktop's opener is run by name.
                 if (System.Environment.OSVersion.Platform == PlatformID.Unix) process.StartInfo = new ProcessStartInfo("xdg-open", "\"" + fileName + "\"") { UseShellExecute = false };
-                process.Start();
+                using (process) process.Start();
             }            
         }
 

@@ -225,19 +225,18 @@ namespace QueryProgramUsage {
             Process process = new Process { StartInfo = { FileName = filename, Verb = "Open" } };
             // Mono opens no document through the shell, so on Unix the desktop's opener is run by name.
             if (System.Environment.OSVersion.Platform == PlatformID.Unix) process.StartInfo = new ProcessStartInfo("xdg-open", "\"" + filename + "\"") { UseShellExecute = false };
-            process.Start();
+            using (process) process.Start();
          }
       }
 
       /// <summary>
-      /// Fills the grandchildren before a node opens, so its children show expand glyphs.
-      /// Collapsing and expanding again adds them a second time, because CompleteNode never clears
-      /// existing nodes.
+      /// Fills the grandchildren before a node opens, so its children show expand glyphs. A child
+      /// that has them already keeps them when the node is expanded again.
       /// </summary>
       private void TreeViewProgramsBeforeExpand(object sender, TreeViewCancelEventArgs e) {
          treeViewPrograms.BeginUpdate();
          TreeNode tnode = e.Node;
-         foreach (TreeNode cnode in tnode.Nodes) CompleteNode(cnode); // Now add the child nodes
+         foreach (TreeNode cnode in tnode.Nodes) if (cnode.Nodes.Count == 0) CompleteNode(cnode); // Now add the child nodes
          treeViewPrograms.EndUpdate();
       }
 

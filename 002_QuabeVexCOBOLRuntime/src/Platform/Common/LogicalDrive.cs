@@ -77,9 +77,8 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 					}
 					break;
 			}
-			if (status == FileSystemInfoStatus.OK) {
-				driveType = SafeNativeMethods.GetDriveType(drive);
-			}
+			// The type is read on a failed query too, so that a mapped network drive is seen as remote.
+			driveType = SafeNativeMethods.GetDriveType(drive);
 			// When a mapped network drive such as "X:" fails, the query is repeated on its remote
 			// name and that result is taken.
 			if (status != FileSystemInfoStatus.OK && IsRemote && drive.Length >= 2 && drive[1] == ':') {
@@ -99,8 +98,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 
 		public bool CanWrite {
 			get {
-				// Only CD-ROM drives report as read-only; on a failed query driveType stays 0 and
-				// the drive counts as writable.
+				// Only CD-ROM drives report as read-only.
 				return driveType != DRIVE_CDROM;
 			}
 		}

@@ -16,9 +16,9 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 					throw new FileNotFoundException("File not found", filename);
 				}
 				// A file-not-found error gets its own exception type; other Win32 codes go through
-				// ThrowExceptionForHR, and the IOException covers codes that do not map to an
-				// exception.
-				Marshal.ThrowExceptionForHR(err);
+				// ThrowExceptionForHR as HRESULTs, and the IOException covers codes that do not map
+				// to an exception.
+				Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
 				throw new IOException("Unable to open "+filename+" device");
 			}
 			return new DeviceStream(new FileStream(new SafeFileHandle(fd, true), access), canRead, canWrite, canSeek, canFlush);

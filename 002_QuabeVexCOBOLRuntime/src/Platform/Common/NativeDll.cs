@@ -128,6 +128,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
                     RegistryKey binRoot = key.OpenSubKey(version + "\\COBOL\\Install");
                     if (binRoot != null) {
                         bin = (string)binRoot.GetValue("BIN");
+                        binRoot.Close();
                     }
                     if (bin == null) {
                         RegistryKey envRoot = key.OpenSubKey(version + "\\COBOL\\Environment");
@@ -138,9 +139,11 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
                                 // PATH is used as the bin folder.
                                 bin = sysPath.Split(';')[0];
                             }
+                            envRoot.Close();
                         }
                     }
                 }
+                key.Close();
             }
 
 			// Strips surrounding quotes so the value works with Path.Combine.

@@ -113,15 +113,12 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 				throw new ArgumentNullException("buffer");
 			}
 
-			char[] charIn = new char[1];
-			// Reads one character at a time and stores only the first byte of its encoding, so
-			// multi-byte characters are cut to one byte.
+			// Reads the child's output one byte at a time, as the current code page encodes it, so
+			// every byte of a multi-byte character is kept.
 			for (int i = 0; i < count; i++) {
-				int	ret = In.Read();
-				charIn[0] = (char)ret;
+				int	ret = ((StreamReader)In).BaseStream.ReadByte();
 				if (ret != -1) {
-					byte[] resPtr = CodePage.GetCurrent().GetBytes(charIn);
-					buffer[offset + i] = resPtr[0];
+					buffer[offset + i] = (byte)ret;
 				}
 				else {
 					// Returns the count read so far when the child's output ends; 0 means end of

@@ -289,7 +289,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 
 		private void setupSerialDefaults() {
 			foreach (string option in comOptions.Keys) {
-				setOption(option, (string)comOptions[option]);
+				setOption(option.ToUpper(), (string)comOptions[option]);
 			}
 		}
 	}
