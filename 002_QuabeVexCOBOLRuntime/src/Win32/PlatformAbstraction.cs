@@ -56,7 +56,7 @@ namespace QuabeVex.COBOL.Runtime.Win32
             // -10, -11 and -12 are the standard input, output and error handle ids passed to
             // GetStdHandle.
             int stdinHandle = SafeNativeMethods.GetStdHandle(-10);
-            int stdoutHandle = SafeNativeMethods.GetStdHandle(-11);
+            int stdoutHandle = SafeNativeMethods.GetStdHandle(SafeNativeMethods.STD_OUTPUT_HANDLE);
             int stderrHandle = SafeNativeMethods.GetStdHandle(-12);
             SafeNativeMethods.FileType stdoutType = (SafeNativeMethods.FileType)SafeNativeMethods.GetFileType(stdoutHandle);
             SafeNativeMethods.FileType stderrType = (SafeNativeMethods.FileType)SafeNativeMethods.GetFileType(stderrHandle);
@@ -137,7 +137,7 @@ namespace QuabeVex.COBOL.Runtime.Win32
             {
                 // The mask is 0 on a normal host; 128 is the sub-platform bit reported when
                 // running in a container.
-                return (uint)0;
+                return 0;
             }
             else
             {
@@ -292,12 +292,12 @@ namespace QuabeVex.COBOL.Runtime.Win32
                     if (nativeCobCancel == null)
                     {
                         RegisterUnmanagedLibraryGlobal("cobcancel", "cblrtsm.dll");
-                        INativeProcedurePointer temp = RuntimePlatform.GetNativeProcedurePointer(runUnitData, "cobcancel");
-                        if (temp != null)
+                        INativeProcedurePointer cobCancel = RuntimePlatform.GetNativeProcedurePointer(runUnitData, "cobcancel");
+                        if (cobCancel != null)
                         {
                             // The method info is fetched with a single string argument to match
                             // the program name passed at Invoke.
-                            nativeCobCancel = temp.GetMethodInfo(default(CobolCallConvention), new object[] { "" });
+                            nativeCobCancel = cobCancel.GetMethodInfo(default(CobolCallConvention), new object[] { "" });
                         }
                     }
                     if (nativeCobCancel != null)
@@ -365,8 +365,8 @@ namespace QuabeVex.COBOL.Runtime.Win32
         {
             // Reading the handle type on each call reflects redirection of the current process at
             // that moment.
-            SafeNativeMethods.FileType FileType = (SafeNativeMethods.FileType)SafeNativeMethods.GetFileType(SafeNativeMethods.GetStdHandle(SafeNativeMethods.STD_OUTPUT_HANDLE));
-            if (FileType == SafeNativeMethods.FileType.FILE_TYPE_PIPE || FileType == SafeNativeMethods.FileType.FILE_TYPE_DISK /* cobcmd %%FS% > output.txt*/)
+            SafeNativeMethods.FileType fileType = (SafeNativeMethods.FileType)SafeNativeMethods.GetFileType(SafeNativeMethods.GetStdHandle(SafeNativeMethods.STD_OUTPUT_HANDLE));
+            if (fileType == SafeNativeMethods.FileType.FILE_TYPE_PIPE || fileType == SafeNativeMethods.FileType.FILE_TYPE_DISK /* cobcmd %%FS% > output.txt*/)
                 return true;
             else
                 return false;

@@ -7,7 +7,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 		string drive;
 
 		// error codes for GetLastError()
-		private const int ERROR_FILE_NOT_FOUND = 3;
+		private const int ERROR_PATH_NOT_FOUND = 3;
 		private const int ERROR_BAD_NETPATH = 53;
 		private const int ERROR_BAD_NET_NAME = 67;
 		private const int ERROR_INVALID_NAME = 123;
@@ -41,7 +41,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 
 		public LogicalDrive(string drive) {
 			// Status stays OK (0) unless the free-space query fails.
-			status = 0;
+			status = FileSystemInfoStatus.OK;
 			
 			this.drive = drive;
 
@@ -66,7 +66,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 						case ERROR_NOT_READY:
 							status = FileSystemInfoStatus.FileNotReady;
 							break;
-						case ERROR_FILE_NOT_FOUND:
+						case ERROR_PATH_NOT_FOUND:
 						case ERROR_INVALID_DRIVE:
 						case ERROR_INVALID_NAME:
 							status = FileSystemInfoStatus.NotFound;

@@ -27,13 +27,13 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 		public NativeDll(string fileName) {
 			m_fileName = fileName;
 
-			using (SafeThreadLock look = new SafeThreadLock(syncObject)) {
+			using (SafeThreadLock threadLock = new SafeThreadLock(syncObject)) {
 				// Suppresses the system error dialogs during the load and restores the old mode
 				// after, so a missing or unreadable DLL fails quietly.
-				uint last_err = NativeMethods.SetErrorMode(NativeMethods.SEM_NOOPENFILEERRORBOX | NativeMethods.SEM_FAILCRITICALERRORS);
+				uint previousErrorMode = NativeMethods.SetErrorMode(NativeMethods.SEM_NOOPENFILEERRORBOX | NativeMethods.SEM_FAILCRITICALERRORS);
 				// Failure is not thrown here; callers check IsLoaded.
 				m_hLibrary = LoadLibrary(m_fileName, false);
-				NativeMethods.SetErrorMode(last_err);     // restore last error mode.
+				NativeMethods.SetErrorMode(previousErrorMode);     // restore last error mode.
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 
 		public IntPtr HLibrary {
 			get {
-				return (IntPtr)m_hLibrary.DangerousGetHandle();
+				return m_hLibrary.DangerousGetHandle();
 			}
 		}
 
@@ -72,11 +72,11 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 
 			if (h.IsInvalid) {
 				// LOAD_LIBRARY_SEARCH_DEFAULT_DIRS | LOAD_LIBRARY_SEARCH_DLL_LOAD_DIR
-				uint digsig_flags = 0x1100;
+				uint searchFlags = 0x1100;
 				// Only when the plain load fails is the product's install folder tried.
 				string bin = GetProductBaseBin();
 				if (bin != null) {
-					h = NativeMethods.LoadLibraryEx(Path.Combine(bin, fileName), IntPtr.Zero, digsig_flags);
+					h = NativeMethods.LoadLibraryEx(Path.Combine(bin, fileName), IntPtr.Zero, searchFlags);
 				}
 			}
 

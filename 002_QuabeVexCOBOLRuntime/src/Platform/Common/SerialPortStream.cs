@@ -149,12 +149,10 @@ namespace QuabeVex.COBOL.Runtime.Platform.Common {
 				if (String.Compare(intModeOptions[i, 0], option) == 0) {
 					PropertyInfo prop = Port.GetType().GetProperty(intModeOptions[i, 1]);
 					if (prop.PropertyType.IsAssignableFrom(typeof(bool))) {
-						bool bval = bool.Parse(value);
-						prop.SetValue(Port, bval, null);
+						prop.SetValue(Port, bool.Parse(value), null);
 					}
 					else if (prop.PropertyType.IsAssignableFrom(typeof(int))) {
-						int val = int.Parse(value);
-						prop.SetValue(Port, val, null);
+						prop.SetValue(Port, int.Parse(value), null);
 					}
 					else {
 						prop.SetValue(Port, value, null);
