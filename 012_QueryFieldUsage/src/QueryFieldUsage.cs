@@ -81,8 +81,8 @@ namespace QueryFieldUsage
             FieldCollection identifiers = CobolDictionary.ListFieldIDsMatchingMask(name, _config, string.Empty);
             // Each matching identifier is replaced by the Field returned from the usage lookup,
             // and that Field carries the FieldsUsedBy entries shown in the tree.
-            foreach (Field field in from field in identifiers
-                                    select CobolDictionary.FindPgmsUsingThisFieldID(field.Id, _config))
+            foreach (Field field in from identifier in identifiers
+                                    select CobolDictionary.FindPgmsUsingThisFieldID(identifier.Id, _config))
             {
                 _serializeFields.Add(field);
             }
@@ -112,11 +112,10 @@ namespace QueryFieldUsage
                 {
                     // The Tag holds the Field, and both the report and the selection handler cast
                     // it back.
-                    TreeNode trvField = new TreeNode(field.ToString())
+                    node = new TreeNode(field.ToString())
                     {
                         Tag = field
                     };
-                    node = trvField;
 
                     treeViewFields.Nodes.Add(node);
                     foreach (ProgramsUsingThisField entry in field.FieldsUsedBy)

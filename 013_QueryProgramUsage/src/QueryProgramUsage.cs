@@ -96,8 +96,7 @@ namespace QueryProgramUsage {
          treeViewPrograms.Nodes.Clear();
          foreach (string p in progs) {
             TreeNode tnode = new TreeNode(p);
-            ProgramEdit prog = new ProgramEdit(p, 0, String.Empty, p, String.Empty);
-            tnode.Tag = prog;
+            tnode.Tag = new ProgramEdit(p, 0, String.Empty, p, String.Empty);
             treeViewPrograms.Nodes.Add(tnode);
          }
          // Filling one level below each node gives every root its expand glyph, so BeforeExpand
@@ -123,23 +122,21 @@ namespace QueryProgramUsage {
          string pname = prog.ThisProgram;
 
          if (radioButtonCalledBy.Checked){
-            var pp = TheDictionary.CobolDictionary.FindProgramsCalledByThis(pname, _config);
-            foreach (var programsCalledByThisProgram in pp) {
+            var calledPrograms = TheDictionary.CobolDictionary.FindProgramsCalledByThis(pname, _config);
+            foreach (var programsCalledByThisProgram in calledPrograms) {
                TreeNode childnode = new TreeNode(programsCalledByThisProgram.ToString(),0,0);
                // Line 0 and an empty highlight mean the called program's source opens without
                // positioning on a call.
-               ProgramEdit p = new ProgramEdit(programsCalledByThisProgram.CalledProgram, 0, String.Empty, programsCalledByThisProgram.CalledProgram, programsCalledByThisProgram.CallingProgram);
-               childnode.Tag = p;
+               childnode.Tag = new ProgramEdit(programsCalledByThisProgram.CalledProgram, 0, String.Empty, programsCalledByThisProgram.CalledProgram, programsCalledByThisProgram.CallingProgram);
                tnode.Nodes.Add(childnode);
             }
          } else {
-            var cc = TheDictionary.CobolDictionary.FindProgramsCallingThis(pname, _config);
-            foreach (var programsCallingThisProgram in cc) {
+            var callingPrograms = TheDictionary.CobolDictionary.FindProgramsCallingThis(pname, _config);
+            foreach (var programsCallingThisProgram in callingPrograms) {
                TreeNode childnode = new TreeNode(programsCallingThisProgram.ToString(),0,0);
                // The child opens the calling program's source at the call line, with " CALL " as
                // the highlight text.
-               ProgramEdit p = new ProgramEdit(programsCallingThisProgram.CallingProgram, programsCallingThisProgram.Line - 1, " CALL ", programsCallingThisProgram.CallingProgram, programsCallingThisProgram.CalledProgram);
-               childnode.Tag = p;
+               childnode.Tag = new ProgramEdit(programsCallingThisProgram.CallingProgram, programsCallingThisProgram.Line - 1, " CALL ", programsCallingThisProgram.CallingProgram, programsCallingThisProgram.CalledProgram);
                tnode.Nodes.Add(childnode);
             }
          }
@@ -193,9 +190,9 @@ namespace QueryProgramUsage {
                // current radio button, not the children already shown in the tree.
                if (radioButtonCalledBy.Checked) {
                   // write programs called by this program
-                  var pp = TheDictionary.CobolDictionary.FindProgramsCalledByThis(pname, _config);
+                  var calledPrograms = TheDictionary.CobolDictionary.FindProgramsCalledByThis(pname, _config);
                   string usageText = "called by " + pname;
-                  foreach (var programsCalledByThisProgram in pp) {
+                  foreach (var programsCalledByThisProgram in calledPrograms) {
                      writer.WriteStartElement("usage");
                      writer.WriteAttributeString("program", programsCalledByThisProgram.CalledProgram);
                      writer.WriteAttributeString("type", usageText);
@@ -205,9 +202,9 @@ namespace QueryProgramUsage {
                   }
                } else {
                   // all programs calling the selected program
-                  var cc = TheDictionary.CobolDictionary.FindProgramsCallingThis(pname, _config);
+                  var callingPrograms = TheDictionary.CobolDictionary.FindProgramsCallingThis(pname, _config);
                   string usageText = "calls " + pname;
-                  foreach (var programsCallingThisProgram in cc) {
+                  foreach (var programsCallingThisProgram in callingPrograms) {
                      writer.WriteStartElement("usage");
                      writer.WriteAttributeString("program", programsCallingThisProgram.CallingProgram);
                      writer.WriteAttributeString("type", usageText);
@@ -235,8 +232,7 @@ namespace QueryProgramUsage {
       /// </summary>
       private void TreeViewProgramsBeforeExpand(object sender, TreeViewCancelEventArgs e) {
          treeViewPrograms.BeginUpdate();
-         TreeNode tnode = e.Node;
-         foreach (TreeNode cnode in tnode.Nodes) if (cnode.Nodes.Count == 0) CompleteNode(cnode); // Now add the child nodes
+         foreach (TreeNode cnode in e.Node.Nodes) if (cnode.Nodes.Count == 0) CompleteNode(cnode); // Now add the child nodes
          treeViewPrograms.EndUpdate();
       }
 
