@@ -48,8 +48,7 @@ namespace TheDictionary
           {
                // Current culture means the line and parameter numbers follow the user's digit
                // formatting, so this text should not be parsed back.
-               CultureInfo format = CultureInfo.CurrentCulture;
-               return String.Format(format, "{0} is called by {1} on line {2} with {3} parameters.", this.CalledProgram, this.CallingProgram, this.Line, this.ParamCount);
+               return String.Format(CultureInfo.CurrentCulture, "{0} is called by {1} on line {2} with {3} parameters.", this.CalledProgram, this.CallingProgram, this.Line, this.ParamCount);
           }
      }
 }

@@ -47,8 +47,7 @@ namespace TheDictionary
           {
                // Culture-dependent number formatting makes this display text only, not a stable
                // key.
-               CultureInfo format = CultureInfo.CurrentCulture;
-               return String.Format(format, "{0} calls {1} on line {2} with {3} parameters.", this.CallingProgram, this.CalledProgram, this.Line, this.ParamCount);
+               return String.Format(CultureInfo.CurrentCulture, "{0} calls {1} on line {2} with {3} parameters.", this.CallingProgram, this.CalledProgram, this.Line, this.ParamCount);
           }
      }
 }

@@ -30,7 +30,7 @@ namespace IdentifyOrphanPrograms
             // for each program, create a tuple containing the program's name and a list of programs calling it
             // filter the sequence to include only those for which the second field of the tuple is empty
             // for every such program, return it's name.
-            var query2 =
+            var orphanMessages =
                 from program in programs.AsParallel<string>()
                 select new {program = program, pgmsCalling = CobolDictionary.FindProgramsCallingThis(program, _config)} into j
                 where j.pgmsCalling.Count == 0
@@ -39,7 +39,7 @@ namespace IdentifyOrphanPrograms
                     j.program);
 
             // write each selected program out to the console.
-            foreach (var r in query2)
+            foreach (var r in orphanMessages)
             {
                 // Output order is not guaranteed, since AsParallel results arrive unordered.
                 Console.WriteLine(r);

@@ -98,9 +98,9 @@ namespace IdentifyUnreferencedDbFields
         /// The first argument is whichever flag is being reported. For a name part "X", true gives
         /// "X tested" and false gives "X not  tested".
         /// </summary>
-        private static String GetMsg(Boolean modified, String msg, String text)
+        private static String GetMsg(Boolean flag, String msg, String text)
         {
-            if (!modified)
+            if (!flag)
             {
                 msg = string.Format("{0} not ", msg);
             }

@@ -27,7 +27,7 @@ namespace IdentifyUnreferencedDbFields
             if(string.IsNullOrEmpty(fileName))
                 fileName = "UnreferencedDbFields.txt";
 
-            List<string> programs = new List<string>();
+            List<string> orphanLines = new List<string>();
             
             var fields = CobolDictionary.ListFieldIDsMatchingMask("M-*", _config, string.Empty);
 
@@ -112,19 +112,19 @@ namespace IdentifyUnreferencedDbFields
                        where !fieldUsed.Modified && !fieldUsed.Referenced && !fieldUsed.Tested && !fieldUsed.Qualified
                        select fieldUsed.ToString();
                              
-            foreach (string pullListItem in orphanList)
+            foreach (string orphanLine in orphanList)
             {
-                Console.WriteLine(pullListItem);
-                programs.Add(pullListItem);
+                Console.WriteLine(orphanLine);
+                orphanLines.Add(orphanLine);
             }            
             
-            string[] programsToRemove = new string[programs.Count()];
-            programs.CopyTo(programsToRemove);
+            string[] linesToWrite = new string[orphanLines.Count()];
+            orphanLines.CopyTo(linesToWrite);
 
-            File.WriteAllLines(fileName, programsToRemove);
+            File.WriteAllLines(fileName, linesToWrite);
 
             // Each line counted here is a field, even though the message says programs.
-            Console.WriteLine(programsToRemove.Count() + " orphan programs found. Program names written to file: " + fileName);
+            Console.WriteLine(linesToWrite.Count() + " orphan programs found. Program names written to file: " + fileName);
         }
     }
 }
