@@ -130,7 +130,7 @@ namespace Ixnovel.Base
             if (fileInfo.IsReadOnly)
             {
                 fileInfo.CopyTo(newFile, true);
-                var finfo2 = new FileInfo(newFile) { IsReadOnly = false };
+                new FileInfo(newFile).IsReadOnly = false;
             }
             else
                 fileInfo.CopyTo(newFile, true);
@@ -181,25 +181,16 @@ namespace Ixnovel.Base
             if (fi1 == null) return -1;
             if (fi2 == null) return 1;
 
-            var f1 = fi1.Name;
-            var f2 = fi2.Name;
-
-            return string.Compare(f1, f2, StringComparison.Ordinal);
+            return string.Compare(fi1.Name, fi2.Name, StringComparison.Ordinal);
         }
 
         private static int SortByCreated(FileSystemInfo fi1, FileSystemInfo fi2)
         {
-            var f1 = fi1.CreationTimeUtc;
-            var f2 = fi2.CreationTimeUtc;
-
-            return f1.CompareTo(f2);
+            return fi1.CreationTimeUtc.CompareTo(fi2.CreationTimeUtc);
         }
         private static int SortByModified(FileSystemInfo fi1, FileSystemInfo fi2)
         {
-            var f1 = fi1.LastWriteTimeUtc;
-            var f2 = fi2.LastWriteTimeUtc;
-
-            return f1.CompareTo(f2);
+            return fi1.LastWriteTimeUtc.CompareTo(fi2.LastWriteTimeUtc);
         }
 
         public void Join(DirectoryCollection toAdd)

@@ -13,15 +13,12 @@ namespace Ixnovel.Base
         [SecurityPermission(SecurityAction.Demand, Flags = SecurityPermissionFlag.ControlAppDomain)]
         public static void AddErrorHandler()
         {
-            var currentDom = AppDomain.CurrentDomain; // HookUp the event
-            currentDom.UnhandledException += ExceptionHandler;
+            AppDomain.CurrentDomain.UnhandledException += ExceptionHandler; // HookUp the event
         }
 
         private static void ExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
-            Exception exception = (Exception)args.ExceptionObject;
-
-            ReportExceptionMessage(exception);
+            ReportExceptionMessage((Exception)args.ExceptionObject);
             
             System.Environment.Exit(16);
         }
@@ -32,16 +29,14 @@ namespace Ixnovel.Base
 
             File.WriteAllText(string.Format(CultureInfo.InvariantCulture, @"{0}exception.txt", System.IO.Path.GetTempPath()), message);
 
-            ExceptionReport exceptionReport = new ExceptionReport(message);
-            exceptionReport.ShowDialog();
+            new ExceptionReport(message).ShowDialog();
         }
 
         private static string GetExceptionMessage(Exception e)
         {
             var message = string.Format(CultureInfo.CurrentCulture, "Error handler caught : {0}\r\n", e.Message);
 
-            StackTrace st = new StackTrace(e, true);
-            StackFrame[] frames = st.GetFrames();
+            StackFrame[] frames = new StackTrace(e, true).GetFrames();
             if (frames != null)
             {
                 message = frames.Aggregate(message, (current, frame) => current + string.Format(CultureInfo.CurrentCulture, "File: {0}, Method: {1}, Line: {2}\r\n", frame.GetFileName(), frame.GetMethod(), frame.GetFileLineNumber()));

@@ -114,21 +114,21 @@ namespace Ixnovel.Base
 
             var value = GetEnvironmentVariable(variableName);
 
-            var valuestr = string.Format(CultureInfo.CurrentCulture, "${0}", variableName);
-            return path.Replace(valuestr, value);
+            var variableReference = string.Format(CultureInfo.CurrentCulture, "${0}", variableName);
+            return path.Replace(variableReference, value);
         }
 
         private static string GetEnvironmentVariable(string envarname)
         {
             var envar = System.Environment.GetEnvironmentVariable(envarname) ?? string.Empty;
 
-            string fstr = string.Format(CultureInfo.InvariantCulture, "%{0}%", envarname);
-            string dstr = string.Format(CultureInfo.InvariantCulture, "${0}", envarname);
+            string percentReference = string.Format(CultureInfo.InvariantCulture, "%{0}%", envarname);
+            string dollarReference = string.Format(CultureInfo.InvariantCulture, "${0}", envarname);
 
-            if (envar.Contains(dstr))
-                return envar.Replace(dstr, string.Empty);
+            if (envar.Contains(dollarReference))
+                return envar.Replace(dollarReference, string.Empty);
 
-            return envar.Contains(fstr) ? envar.Replace(fstr, string.Empty) : envar;
+            return envar.Contains(percentReference) ? envar.Replace(percentReference, string.Empty) : envar;
         }
 
         private static string AppendFileName(string directory, string fileName)
