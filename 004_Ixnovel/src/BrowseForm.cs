@@ -52,7 +52,7 @@ namespace Ixnovel
         /// </summary>
         public BrowseForm(SyntaxEdit sEdit, Point location, Size size)
         {
-            var point = new Point(0, 0) { X = location.X + 10, Y = location.Y + 10 };
+            var point = new Point(location.X + 10, location.Y + 10);
             components = new System.ComponentModel.Container();
             AutoScaleMode = AutoScaleMode.Font;
             Text = string.Format(CultureInfo.CurrentCulture, "Browse {0}", sEdit.Source.FileName);
@@ -106,7 +106,7 @@ namespace Ixnovel
             this._groupBoxTop.TabStop = false;
             // Anchored top and right so the buttons stay at the right edge when the window is
             // resized.
-            this._buttonSearch.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            this._buttonSearch.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this._buttonSearch.Image = resources.GetObject("buttonSearch.Image") as Image;
             this._buttonSearch.Location = new Point(286, 10);
             this._buttonSearch.Name = "buttonSearch";
@@ -115,7 +115,7 @@ namespace Ixnovel
             this._toolTips.SetToolTip(this._buttonSearch, "Search");
             this._buttonSearch.UseVisualStyleBackColor = true;
             this._buttonSearch.Click += ButtonSearchClick;
-            this._buttonPrint.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            this._buttonPrint.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this._buttonPrint.Image = resources.GetObject("buttonPrint.Image") as Image;
             this._buttonPrint.Location = new Point(329, 10);
             this._buttonPrint.Name = "buttonPrint";

@@ -89,7 +89,7 @@ namespace Ixnovel
             }
         }
 
-        private void CobolBrowseControl1Load(object sender, EventArgs e)
+        private void CobolBrowseControlLoad(object sender, EventArgs e)
         {
             // Without a form, the window bounds are neither restored nor saved.
             _parent = ParentForm ?? FindForm();
@@ -279,7 +279,7 @@ namespace Ixnovel
             this.Controls.Add(this.groupBoxTop);
             this.Name = "CobolBrowseControl";
             this.Size = new Size(372, 328);
-            this.Load += CobolBrowseControl1Load;
+            this.Load += CobolBrowseControlLoad;
             this.groupBoxTop.ResumeLayout(false);
             this.groupBoxTop.PerformLayout();
             this.groupBoxEditor.ResumeLayout(false);

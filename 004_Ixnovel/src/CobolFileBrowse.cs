@@ -106,7 +106,6 @@ namespace Ixnovel
             _fileName = fileName;
             _lineNumber = lineNumber;
             _hiliteString = hilite;
-            _languageParserCobol = parser;
             _syntaxEditCobolBrowser = syntaxEdit;
             _languageParserCobol = parser;
             CreateTextSource();
