@@ -32,8 +32,7 @@ namespace Ixnovel.Dictionary
 		{
 			get
 			{
-				var idyCollection = new DirectoryCollection(_config.WorkDirectory, "idy");
-				return idyCollection.Count;
+				return new DirectoryCollection(_config.WorkDirectory, "idy").Count;
 			}
 		}
 
@@ -41,15 +40,13 @@ namespace Ixnovel.Dictionary
 		{
 			get
 			{
-				var collection = GetMarkerCollection();
-				return collection.Count;
+				return GetMarkerCollection().Count;
 			}
 		}
 
 		DirectoryCollection GetMarkerCollection()
 		{
-			var collection = new DirectoryCollection(_config.WorkDirectory, "marker");
-			return collection;
+			return new DirectoryCollection(_config.WorkDirectory, "marker");
 		}
 		#endregion properties
 
@@ -71,21 +68,21 @@ namespace Ixnovel.Dictionary
 		{
 			// Takes the name up to the first dot; a file name without a dot makes IndexOf return
 			// -1 and Substring throw.
-			string progam = fileInfo.Name.Substring(0, fileInfo.Name.IndexOf('.', 0));
+			string program = fileInfo.Name.Substring(0, fileInfo.Name.IndexOf('.', 0));
 
 			if (!File.Exists(_config.BuildProgram))
 				throw new FileNotFoundException("Dictionary builder not found", _config.BuildProgram);
 
-			var process = new ProcessStartInfo(_config.BuildProgram)
+			var startInfo = new ProcessStartInfo(_config.BuildProgram)
 			{
-				Arguments = progam,
+				Arguments = program,
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
 				WorkingDirectory = _config.WorkDirectory,
 				CreateNoWindow = true
 			};
-			var p = new Process { StartInfo = process };
+			var p = new Process { StartInfo = startInfo };
 
 			try
 			{
@@ -103,7 +100,6 @@ namespace Ixnovel.Dictionary
 				Debug.WriteLine(e.Message);
 				throw;
 			}
-			var result = p.ExitCode;
 			p.Dispose();
 		}
 
@@ -115,8 +111,7 @@ namespace Ixnovel.Dictionary
 
 		public void AddEntitiesToDictionary()
 		{
-			var action = new Action(BuildDictionary);
-			var task = new Task(action);
+			var task = new Task(BuildDictionary);
 			task.Start(_uiScheduler);
 		}
 
@@ -147,7 +142,7 @@ namespace Ixnovel.Dictionary
 			// reflect only this run.
 			RemoveErrorFiles();
 			ClearMarkers();
-			var options = GetParalleltOptions();
+			var options = GetParallelOptions();
 			var task = new Task( () =>
 				_entities.ProcessDirectoryCollection(CompileForDictionary, options));
 			task.Start(_uiScheduler);
@@ -155,8 +150,7 @@ namespace Ixnovel.Dictionary
 
 		void ClearMarkers()
 		{
-			var collection = GetMarkerCollection();
-			collection.DeleteFromDirectory();
+			GetMarkerCollection().DeleteFromDirectory();
 		}
 		void RemoveErrorFiles()
 		{
@@ -167,7 +161,7 @@ namespace Ixnovel.Dictionary
 		readonly Configuration _config;
 		readonly TaskScheduler _uiScheduler;
 
-		ParallelOptions GetParalleltOptions()
+		ParallelOptions GetParallelOptions()
 		{
 			var cpus = Environment.ProcessorCount;
 			// Twice the processors minus one, capped at five: two processors give 3, four or more
@@ -176,27 +170,24 @@ namespace Ixnovel.Dictionary
 			if (cpus > 5)
 				cpus = 5;
 			// Uses the captured scheduler, so compiles run on it rather than the default pool.
-			var options = new ParallelOptions { TaskScheduler = _uiScheduler, MaxDegreeOfParallelism = cpus};
-			return options;
+			return new ParallelOptions { TaskScheduler = _uiScheduler, MaxDegreeOfParallelism = cpus};
 		}
 
 		public Stream AllErrorListing()
 		{
-			Stream result;
 			Stream output = new MemoryStream();
 			{
 				var errors = new DirectoryCollection(_config.WorkDirectory, "error");
 				foreach (var file in errors)
 				{
-					var list = File.ReadAllBytes(file.FullName);
-					output.Write(list, 0, list.Length);
+					var bytes = File.ReadAllBytes(file.FullName);
+					output.Write(bytes, 0, bytes.Length);
 					// Each error file is deleted once copied, so a second call does not repeat it.
 					File.Delete(file.FullName);
 				}
 				output.Position = 0;
-				result = output;
 			}
-			return result;
+			return output;
 		}
 	}
 }
