@@ -138,7 +138,7 @@ namespace LicenseProduct
 
 		public static string GetFullName(string strLogin)
 		{
-			string Backval;
+			string fullName;
 			string strPC;
 			string strUser;
 			int i = strLogin.IndexOf('\\');
@@ -159,19 +159,16 @@ namespace LicenseProduct
 			}
 			try
 			{
-				DirectoryEntry objADAM;
-				objADAM = new DirectoryEntry("WinNT://" + strPC + "/" + strUser);
-				PropertyCollection objCollection = objADAM.Properties;
-				object obVal = objCollection["FullName"].Value;
-				Backval = obVal.ToString();
+				DirectoryEntry userEntry = new DirectoryEntry("WinNT://" + strPC + "/" + strUser);
+				fullName = userEntry.Properties["FullName"].Value.ToString();
 			}
 			catch (Exception ex)
 			{
 				// On failure the exception message is returned instead of a name, so the caller
 				// always gets a string.
-				Backval = ex.Message;
+				fullName = ex.Message;
 			}
-			return Backval;
+			return fullName;
 		}
 	}
 }
